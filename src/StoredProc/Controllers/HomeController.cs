@@ -22,4 +22,9 @@ public class HomeController : Controller
     // Homepage
 	public async Task<IActionResult> Index() 
 		=> View();
+
+	// Shows the message that a controller left in TempData["ErrorMessage"] before redirecting here.
+	[Route("Error")]
+	public IActionResult Error()
+		=> View();
 }

@@ -76,7 +76,7 @@ namespace StoredProc.Controllers
             if (model == null)
             { 
                 TempData["ErrorMsg"] = "Record with specified ID was NOT found in database.";
-                return Redirect(!string.IsNullOrEmpty(urlReferrer) ? urlReferrer : "Index");
+                return Redirect(!string.IsNullOrEmpty(urlReferrer) ? urlReferrer : Url.Action("Index"));
             }
 
 
@@ -138,7 +138,7 @@ namespace StoredProc.Controllers
             if (item == null)
             {
                 TempData["ErrorMsg"] = "Record with specified ID was NOT found in database.";
-                return Redirect(!string.IsNullOrEmpty(urlReferrer) ? urlReferrer : "Index");
+                return Redirect(!string.IsNullOrEmpty(urlReferrer) ? urlReferrer : Url.Action("Index"));
             }
 
 
@@ -192,7 +192,7 @@ namespace StoredProc.Controllers
                 var serializedStr = serializedData.Split('&')[1].Remove(0, 4);
                 return await DeleteMultiple(serializedStr);
             }
-            return RedirectToAction(inputSubmit, serializedData.Split('&')[1].Remove(0, 4));
+            return RedirectToAction(inputSubmit, new { id = serializedData.Split('&')[1].Remove(0, 4) });
         }
 
         public IActionResult ListTotals()
@@ -327,7 +327,7 @@ namespace StoredProc.Controllers
             }
 
             TempData["SuccessMsg"] = "Unbound form worked" + ".";
-            return RedirectToAction("Unbound", "Products");
+            return RedirectToAction("Unbound", "Product");
         }
 
         #endregion
@@ -441,8 +441,6 @@ namespace StoredProc.Controllers
             
             try
             {
-                if (_search == "true")
-                {
                     int? productID = null;
                     string productName = null;
                     int? supplierID = null;
@@ -454,6 +452,8 @@ namespace StoredProc.Controllers
                     short? reorderLevel = null;
                     var discontinued = false;
                     var isFilterDiscontinued = false;
+                if (_search == "true")
+                {
                     //get search parameters from table header text boxes
                     if (!string.IsNullOrEmpty(Request.Query["titleSer"]))
                     {
@@ -499,7 +499,8 @@ namespace StoredProc.Controllers
                     }
                 }
                 var offsetValue = Math.Abs((pageNumber - 1) * pageSize);
-                var gridData = await _stpProvider.GetGridDataAsync("sp_GetProductsGridWithFilters", pageSize, offsetValue, sortOrder);
+                var gridData = await _stpProvider.GetGridDataAsync("sp_GetProductsGridWithFilters", pageSize, offsetValue, sortOrder,
+                    new { productID, productName, supplierID, categoryID, quantityPerUnit, unitPrice, unitsInStock, unitsOnOrder, reorderLevel, discontinued = isFilterDiscontinued ? discontinued : (bool?)null });
                 totalrecords = gridData.TotalRows;
                 productList = gridData.Data;
                 
@@ -778,7 +779,7 @@ namespace StoredProc.Controllers
             {
                 
                 var total = await GetGridTotalRowsBySupplierID((int)supplierID);
-                var ddl = new List<Product>();
+                var ddl = (await _stpProvider.GetGridDataAsync("sp_GetProductsGridWithFilters", pageSize, (pageNumber - 1) * pageSize, sortOrder, new { supplierID })).Data;
                 var list = ddl.ToList();
                 var totalRows = total;
                 var totalPages = (int)Math.Ceiling((decimal)totalRows / (decimal)pageSize);
@@ -833,7 +834,7 @@ namespace StoredProc.Controllers
                     TempData["ErrorMessage"] = msg;
                     return Json(null);
                 }
-                var ddl = new List<Product>();
+                var ddl = (await _stpProvider.GetGridDataAsync("sp_GetProductsGridWithFilters", pageSize, (pageNumber - 1) * pageSize, sortOrder, new { categoryID })).Data;
                 var list = ddl.ToList();
                 var totalRows = total;
                 var totalPages = (int)Math.Ceiling((decimal)totalRows / (decimal)pageSize);

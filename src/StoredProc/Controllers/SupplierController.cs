@@ -237,6 +237,7 @@ public partial class SupplierController : Controller
 			page = new { name = "welvirex"},
 			rows = SuppliersPull(null, null, null, null, null, null, null, null, null, null, 25, 1, "SupplierID", "asc").Select(vm => new
 			{
+				vm.SupplierID, vm.CompanyName, vm.ContactName, vm.ContactTitle, vm.Address, vm.City, vm.Region1, vm.PostalCode, vm.Country, vm.Phone
 			})
 		});
 	}

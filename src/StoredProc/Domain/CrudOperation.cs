@@ -1,0 +1,11 @@
+namespace StoredProcApi.Domain;
+
+public enum CrudOperation
+{
+    Add,
+    Edit,
+    Create,
+    Update,
+    Delete,
+    ReadSingle
+}

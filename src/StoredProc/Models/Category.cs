@@ -1,0 +1,8 @@
+namespace StoredProcApi.Models;
+
+public class Category
+{
+    public int CategoryID { get; set; }
+    public string CategoryName { get; set; }
+    public string Description { get; set; }
+}

@@ -1,0 +1,21 @@
+using System.ComponentModel.DataAnnotations;
+using Microsoft.AspNetCore.Mvc.Rendering;
+
+namespace StoredProcApi.ViewModels;
+
+public class ProductViewModel
+{
+    public int? ProductID { get; set; }
+    [Required]
+    public string ProductName { get; set; }
+    public int? SupplierID { get; set; }
+    public int? CategoryID { get; set; }
+    public string QuantityPerUnit { get; set; }
+    public decimal? UnitPrice { get; set; }
+    public short? UnitsInStock { get; set; }
+    public short? UnitsOnOrder { get; set; }
+    public short? ReorderLevel { get; set; }
+    public bool Discontinued { get; set; }
+    public IEnumerable<SelectListItem> SupplierDdl { get; set; }
+    public IEnumerable<SelectListItem> CategoryDdl { get; set; }
+}
