@@ -31,7 +31,15 @@ public class App : WebApplicationFactory<Program>
     public int NewCategory(string name)
         => Sql<int>("INSERT INTO Categories (CategoryName) VALUES (@name); SELECT LAST_INSERT_ID()", new { name });
 
-    public static string Unique() => Guid.NewGuid().ToString("N")[..12];
+    // A name for a test's row; the rows so named are deleted when the tests end.
+    public static string Unique() => "test-" + Guid.NewGuid().ToString("N")[..8];
+
+    public override async ValueTask DisposeAsync()
+    {
+        Sql<int>("DELETE FROM Products WHERE ProductName LIKE 'test-%'; DELETE FROM Suppliers WHERE CompanyName LIKE 'test-%'; "
+            + "DELETE FROM Categories WHERE CategoryName LIKE 'test-%'");
+        await base.DisposeAsync();
+    }
 
     // Posts fields with the antiforgery token of the form on page.
     public static async Task<HttpResponseMessage> PostForm(HttpClient client, string page, string url, Dictionary<string, string> fields)

@@ -59,7 +59,7 @@ public class CategoryTests(App app)
     {
         var name = Unique();
         var id = app.NewCategory(name);
-        var filters = Uri.EscapeDataString(JsonSerializer.Serialize(new { groupOp = "AND", rules = new[] { new { field = "CategoryName", op = "cn", data = name[2..8] } } }));
+        var filters = Uri.EscapeDataString(JsonSerializer.Serialize(new { groupOp = "AND", rules = new[] { new { field = "CategoryName", op = "cn", data = name[5..] } } }));
 
         var grid = await GetJson(client, $"/Category/GridDataWithFilters?_search=true&page=1&rows=10&sidx=CategoryID&sord=asc&filters={filters}");
 

@@ -159,8 +159,8 @@ namespace StoredProc.Controllers
 
         private async Task<IActionResult> BulkCrudOperation(CategoryViewModel viewModel, CrudOperation operation, bool isForListInlineOrListCrud = false)
         {
-            // A model from the grids comes as JSON, unchecked by model binding.
             string errorMessage = null;
+            // A model from the grids comes as JSON, unchecked by model binding.
             var hasLogicalErrors = isForListInlineOrListCrud && !TryValidateModel(viewModel);
             if (hasLogicalErrors)
                 errorMessage = String.Join(" ", ModelState.GetAllErrors());
