@@ -15,7 +15,7 @@ public class ProductTests(App app)
     public async Task AddSavesTheProductAndRefusesAnEmptyName()
     {
         var name = Unique();
-        var saved = await PostForm(client, "/Product/Add", "/Product/Add", new() { ["ProductName"] = name, ["SupplierID"] = "2", ["UnitPrice"] = "3.5" });
+        var saved = await PostForm(client, "/Product/Add", "/Product/Add", new() { ["ProductName"] = name, ["SupplierID"] = "2", ["UnitPrice"] = "3.5", ["returnUrl"] = "http://example.com/" });
         var refused = await PostForm(client, "/Product/Add", "/Product/Add", new() { ["ProductName"] = "" });
 
         AssertRedirect(saved, "/Product");
@@ -30,11 +30,11 @@ public class ProductTests(App app)
         var name = Unique();
 
         Assert.Contains("value=\"" + app.Sql<string>("SELECT ProductName FROM Products WHERE ProductID = @id", new { id }) + "\"", await client.GetStringAsync($"/Product/Update/{id}"));
-        var saved = await PostForm(client, $"/Product/Update/{id}", $"/Product/Update/{id}", new() { ["ProductID"] = id.ToString(), ["ProductName"] = name });
+        var saved = await PostForm(client, $"/Product/Update/{id}", $"/Product/Update/{id}", new() { ["ProductID"] = id.ToString(), ["ProductName"] = name, ["returnUrl"] = "http://example.com/" });
 
         AssertRedirect(saved, "/Product");
         Assert.Equal(name, app.Sql<string>("SELECT ProductName FROM Products WHERE ProductID = @id", new { id }));
-        AssertRedirect(await client.GetAsync("/Product/Update/999999"), "/Product");
+        AssertRedirect(await client.GetAsync("/Product/Update/999999?urlReferrer=http://example.com/"), "/Product");
     }
 
     [Fact]
@@ -44,7 +44,7 @@ public class ProductTests(App app)
         var html = await client.GetStringAsync($"/Product/Details/{app.NewProduct(name)}");
 
         Assert.Contains(name, html);
-        AssertRedirect(await client.GetAsync("/Product/Details/999999"), "/Product");
+        AssertRedirect(await client.GetAsync("/Product/Details/999999?urlReferrer=http://example.com/"), "/Product");
     }
 
     [Fact]

@@ -66,6 +66,10 @@ public class SupplierTests(App app)
     {
         var name = Unique();
 
+        await Post(client, "/Supplier/ListCrud", new() { ["inputSubmit"] = "create", ["serializedData"] = "{\"CompanyName\":\"\"}" });
+        var page = await client.GetStringAsync("/Supplier/ListCrud");
+        Assert.Contains("The CompanyName field is required.", page);
+        Assert.DoesNotContain("saved", page);
         AssertRedirect(await Post(client, "/Supplier/ListCrud", new() { ["inputSubmit"] = "create", ["serializedData"] = $"{{\"CompanyName\":\"{name}\"}}" }), "/Supplier/ListCrud");
         var id = app.Sql<int>("SELECT SupplierID FROM Suppliers WHERE CompanyName = @name", new { name });
         await Post(client, "/Supplier/ListCrud", new() { ["inputSubmit"] = "update", ["serializedData"] = $"{{\"SupplierID\":\"{id}\",\"CompanyName\":\"{name}x\"}}" });
@@ -112,9 +116,10 @@ public class SupplierTests(App app)
         int one = app.NewSupplier(Unique()), two = app.NewSupplier(Unique()), three = app.NewSupplier(Unique());
 
         await client.PostAsync($"/Supplier/Delete/{one}", null);
-        await Post(client, "/Supplier/DeleteMultiple", new() { ["ids"] = $"{two}, {three}" });
+        var deleted = await Post(client, "/Supplier/DeleteMultiple", new() { ["ids"] = $"{one}, {two}, {three}" });
 
         Assert.Equal(0, app.Sql<int>("SELECT COUNT(*) FROM Suppliers WHERE SupplierID IN (@one, @two, @three)", new { one, two, three }));
+        Assert.Equal($"\"{two}, {three}\"", await deleted.Content.ReadAsStringAsync());
     }
 
     [Fact]

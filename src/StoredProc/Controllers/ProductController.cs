@@ -57,7 +57,7 @@ namespace StoredProc.Controllers
             if (success)
             {
                 TempData["SuccessMsg"] = "Product" + " added to Database.";
-                return !string.IsNullOrEmpty(returnUrl) ? Redirect(returnUrl) : RedirectToAction("Index");
+                return !string.IsNullOrEmpty(returnUrl) && Url.IsLocalUrl(returnUrl) ? Redirect(returnUrl) : RedirectToAction("Index");
             }
             else
             {
@@ -76,7 +76,7 @@ namespace StoredProc.Controllers
             if (model == null)
             { 
                 TempData["ErrorMsg"] = "Record with specified ID was NOT found in database.";
-                return Redirect(!string.IsNullOrEmpty(urlReferrer) ? urlReferrer : Url.Action("Index"));
+                return Redirect(!string.IsNullOrEmpty(urlReferrer) && Url.IsLocalUrl(urlReferrer) ? urlReferrer : Url.Action("Index"));
             }
 
 
@@ -123,7 +123,7 @@ namespace StoredProc.Controllers
             if (success)
             {
                 TempData["SuccessMsg"] = "Product" + " edited.";
-                return Redirect(!string.IsNullOrEmpty(returnUrl) ? returnUrl : "/Product");
+                return Redirect(!string.IsNullOrEmpty(returnUrl) && Url.IsLocalUrl(returnUrl) ? returnUrl : "/Product");
             }
             else
             {
@@ -138,7 +138,7 @@ namespace StoredProc.Controllers
             if (item == null)
             {
                 TempData["ErrorMsg"] = "Record with specified ID was NOT found in database.";
-                return Redirect(!string.IsNullOrEmpty(urlReferrer) ? urlReferrer : Url.Action("Index"));
+                return Redirect(!string.IsNullOrEmpty(urlReferrer) && Url.IsLocalUrl(urlReferrer) ? urlReferrer : Url.Action("Index"));
             }
 
 
@@ -698,6 +698,7 @@ namespace StoredProc.Controllers
                 TempData["ErrorMsg"] = "Error occured: could not connect to database.";
                 return Json(null);
             }
+            totalPages = (int)Math.Ceiling((decimal)totalrecords / (decimal)pageSize);
             var result = new
             {
                 total = totalPages,
@@ -744,6 +745,7 @@ namespace StoredProc.Controllers
                 TempData["ErrorMsg"] = "Error occured: could not connect to database.";
                 return Json(null);
             }
+            totalPages = (int)Math.Ceiling((decimal)totalrecords / (decimal)pageSize);
             var result = new
             {
                 total = totalPages,
@@ -898,7 +900,7 @@ namespace StoredProc.Controllers
                 var product = JsonSerializer.Deserialize<Product>(modelString);
 
                 //Check if input is valid
-                if (!ModelState.IsValid)
+                if (!TryValidateModel(product))
                 {
                     return Json(CrudOperationStatusInfo(false, operation, ModelState.GetAllErrors()));
                 }

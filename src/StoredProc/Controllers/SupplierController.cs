@@ -186,7 +186,10 @@ public partial class SupplierController : Controller
 			isForListInlineOrListCrud: true
 		);
 		
-		TempData["SuccessMessage"] = "The record has been saved.";
+		if (success)
+			TempData["SuccessMessage"] = "The record has been saved.";
+		else
+			Reflection.TempDataErrorMessageForRedirect(TempData, errorMessage);
 		return Redirect(Url.Action(nameof(ListCrud)));
 	}
 	
@@ -282,6 +285,7 @@ public partial class SupplierController : Controller
 	{
 		Console.WriteLine(ids);
 		string[] arr = ids.Split(", ");
+		var deletedIds = new List<string>();
 		for (int i = 0; i < arr.Count(); i++)
 		{
 			var rowBasedOnId = new SupplierViewModel { SupplierID = int.Parse(arr[i]) };
@@ -289,9 +293,11 @@ public partial class SupplierController : Controller
 				rowBasedOnId,
 				CrudOperation.Delete
 			); 
+			if (success)
+				deletedIds.Add(arr[i]);
 		}
 		
-        return Json(ids);
+        return Json(string.Join(", ", deletedIds));
 	}
 	
 	

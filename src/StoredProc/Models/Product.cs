@@ -1,8 +1,11 @@
+using System.ComponentModel.DataAnnotations;
+
 namespace StoredProcApi.Models;
 
 public class Product
 {
     public int ProductID { get; set; }
+    [Required]
     public string ProductName { get; set; }
     public int? SupplierID { get; set; }
     public int? CategoryID { get; set; }
