@@ -18,7 +18,7 @@ public class SupplierTests(App app)
     public async Task AddCreatesTheSupplierAndOpensItsUpdatePage()
     {
         var name = Unique();
-        var saved = await PostForm(client, "/Supplier/Add", "/Supplier/Add", new() { ["CompanyName"] = name, ["Region1"] = "North" });
+        var saved = await PostForm(client, "/Supplier/Add", "/Supplier/Add", new() { ["CompanyName"] = name, ["Region"] = "North" });
         var refused = await PostForm(client, "/Supplier/Add", "/Supplier/Add", new() { ["CompanyName"] = "" });
 
         var id = app.Sql<int>("SELECT SupplierID FROM Suppliers WHERE CompanyName = @name AND Region = 'North'", new { name });
@@ -86,11 +86,11 @@ public class SupplierTests(App app)
         app.Sql<int>("UPDATE Suppliers SET Region = 'Kanto' WHERE SupplierID = @id", new { id });
 
         var rows = await GetJson(client, $"/Supplier/GridDataWithFilters?_search=true&page=1&rows=10&sidx=SupplierID&sord=asc&filters={Filters("CompanyName", name)}");
-        var byRegion = await GetJson(client, $"/Supplier/GridDataWithFilters?_search=true&page=1&rows=100&sidx=SupplierID&sord=asc&filters={Filters("Region1", "Kanto")}");
+        var byRegion = await GetJson(client, $"/Supplier/GridDataWithFilters?_search=true&page=1&rows=100&sidx=SupplierID&sord=asc&filters={Filters("Region", "Kanto")}");
         var unfiltered = await GetJson(client, "/Supplier/GridDataWithFilters?page=1&rows=100&sidx=SupplierID&sord=asc");
 
         Assert.Equal([id], rows.EnumerateArray().Select(row => row.GetProperty("SupplierID").GetInt32()));
-        Assert.All(byRegion.EnumerateArray(), row => Assert.Equal("Kanto", row.GetProperty("Region1").GetString()));
+        Assert.All(byRegion.EnumerateArray(), row => Assert.Equal("Kanto", row.GetProperty("Region").GetString()));
         Assert.Equal(Math.Min(100, app.Sql<int>("SELECT COUNT(*) FROM Suppliers")), unfiltered.GetArrayLength());
     }
 

@@ -240,7 +240,7 @@ public partial class SupplierController : Controller
 			page = new { name = "welvirex"},
 			rows = SuppliersPull(null, null, null, null, null, null, null, null, null, null, 25, 1, "SupplierID", "asc").Select(vm => new
 			{
-				vm.SupplierID, vm.CompanyName, vm.ContactName, vm.ContactTitle, vm.Address, vm.City, vm.Region1, vm.PostalCode, vm.Country, vm.Phone
+				vm.SupplierID, vm.CompanyName, vm.ContactName, vm.ContactTitle, vm.Address, vm.City, vm.Region, vm.PostalCode, vm.Country, vm.Phone
 			})
 		});
 	}
@@ -322,7 +322,7 @@ public partial class SupplierController : Controller
 			Reflection.GetFilterValue<string>(json, "ContactTitle"),
 			Reflection.GetFilterValue<string>(json, "Address"),
 			Reflection.GetFilterValue<string>(json, "City"),
-			Reflection.GetFilterValue<string>(json, "Region1"),
+			Reflection.GetFilterValue<string>(json, "Region"),
 			Reflection.GetFilterValue<string>(json, "PostalCode"),
 			Reflection.GetFilterValue<string>(json, "Country"),
 			Reflection.GetFilterValue<string>(json, "Phone"),

@@ -144,10 +144,10 @@ CREATE OR REPLACE PROCEDURE sp_GetProductsSummedByCategoryIdGrid()
     FROM Products p LEFT JOIN Categories c ON c.CategoryID = p.CategoryID
     GROUP BY p.CategoryID, c.CategoryName ORDER BY p.CategoryID //
 
--- Suppliers: the grid's SupplierViewModel names the region Region1.
+-- Suppliers
 
 CREATE OR REPLACE PROCEDURE sp_GetSupplier(SupplierID INT)
-    SELECT s.SupplierID, s.CompanyName, s.ContactName, s.ContactTitle, s.Address, s.City, s.Region AS Region1,
+    SELECT s.SupplierID, s.CompanyName, s.ContactName, s.ContactTitle, s.Address, s.City, s.Region,
         s.PostalCode, s.Country, s.Phone
     FROM Suppliers s WHERE s.SupplierID = SupplierID //
 
@@ -157,7 +157,7 @@ CREATE OR REPLACE PROCEDURE sp_GetSuppliersGrid(supplierID INT, companyName VARC
     country VARCHAR(15), phone VARCHAR(24), pageSize INT, rowOffset INT, sortOrder VARCHAR(40))
 BEGIN
     CREATE OR REPLACE TEMPORARY TABLE FilteredSuppliers AS
-        SELECT s.SupplierID, s.CompanyName, s.ContactName, s.ContactTitle, s.Address, s.City, s.Region AS Region1,
+        SELECT s.SupplierID, s.CompanyName, s.ContactName, s.ContactTitle, s.Address, s.City, s.Region,
             s.PostalCode, s.Country, s.Phone
         FROM Suppliers s
         WHERE (supplierID IS NULL OR s.SupplierID = supplierID)
@@ -179,19 +179,19 @@ BEGIN
 END //
 
 CREATE OR REPLACE PROCEDURE sp_InsertSupplier(CompanyName VARCHAR(40), ContactName VARCHAR(30), ContactTitle VARCHAR(30),
-    Address VARCHAR(60), City VARCHAR(15), Region1 VARCHAR(15), PostalCode VARCHAR(10), Country VARCHAR(15), Phone VARCHAR(24))
+    Address VARCHAR(60), City VARCHAR(15), Region VARCHAR(15), PostalCode VARCHAR(10), Country VARCHAR(15), Phone VARCHAR(24))
 BEGIN
     INSERT INTO Suppliers (CompanyName, ContactName, ContactTitle, Address, City, Region, PostalCode, Country, Phone)
-    VALUES (CompanyName, ContactName, ContactTitle, Address, City, Region1, PostalCode, Country, Phone);
+    VALUES (CompanyName, ContactName, ContactTitle, Address, City, Region, PostalCode, Country, Phone);
     SELECT LAST_INSERT_ID();
 END //
 
 CREATE OR REPLACE PROCEDURE sp_UpdateSupplier(SupplierID INT, CompanyName VARCHAR(40), ContactName VARCHAR(30),
-    ContactTitle VARCHAR(30), Address VARCHAR(60), City VARCHAR(15), Region1 VARCHAR(15), PostalCode VARCHAR(10),
+    ContactTitle VARCHAR(30), Address VARCHAR(60), City VARCHAR(15), Region VARCHAR(15), PostalCode VARCHAR(10),
     Country VARCHAR(15), Phone VARCHAR(24))
 BEGIN
     UPDATE Suppliers s SET s.CompanyName = CompanyName, s.ContactName = ContactName, s.ContactTitle = ContactTitle,
-        s.Address = Address, s.City = City, s.Region = Region1, s.PostalCode = PostalCode, s.Country = Country,
+        s.Address = Address, s.City = City, s.Region = Region, s.PostalCode = PostalCode, s.Country = Country,
         s.Phone = Phone
     WHERE s.SupplierID = SupplierID;
     SELECT ROW_COUNT();

@@ -13,8 +13,7 @@ public class SupplierViewModel
     public string ContactTitle { get; set; }
     public string Address { get; set; }
     public string City { get; set; }
-    [Display(Name = "Region")]
-    public string Region1 { get; set; }
+    public string Region { get; set; }
     public string PostalCode { get; set; }
     public string Country { get; set; }
     public string Phone { get; set; }

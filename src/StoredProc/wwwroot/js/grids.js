@@ -6,7 +6,7 @@ function columns(names) {
 
 var columnModels = {
     Product: columns('ProductID ProductName SupplierID CategoryID QuantityPerUnit UnitPrice UnitsInStock UnitsOnOrder ReorderLevel Discontinued'),
-    Supplier: columns('SupplierID CompanyName ContactName ContactTitle Address City Region1 PostalCode Country Phone'),
+    Supplier: columns('SupplierID CompanyName ContactName ContactTitle Address City Region PostalCode Country Phone'),
     Category: columns('CategoryID CategoryName Description')
 };
 $.extend(columnModels.Product[9], { edittype: 'checkbox', editoptions: { value: 'True:False' } });
