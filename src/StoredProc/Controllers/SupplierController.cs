@@ -107,7 +107,7 @@ public partial class SupplierController : Controller
 			return View(viewModel);	
 		}
 		
-		Dictionary<string, string> keys = ReflectionTest.GetKeysFromModel(viewModel);
+		Dictionary<string, string> keys = Reflection.GetKeysFromModel(viewModel);
 		if (!string.IsNullOrEmpty(returnUrl) && Url.IsLocalUrl(returnUrl))
 			return Redirect(returnUrl);
 		

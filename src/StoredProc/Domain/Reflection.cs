@@ -39,10 +39,7 @@ public static class Reflection
             return default;
         return (T)Convert.ChangeType(data, Nullable.GetUnderlyingType(typeof(T)) ?? typeof(T), CultureInfo.InvariantCulture);
     }
-}
 
-public static class ReflectionTest
-{
     // The names and values of the model's [Key] properties.
     public static Dictionary<string, string> GetKeysFromModel(object viewModel)
         => viewModel.GetType().GetProperties()

@@ -5,7 +5,7 @@ namespace StoredProc.FilterExpression;
 public static class CategoryFilterExpression
 {
     // The categories with that id and whose name contains categoryName; a null filter keeps all.
-    public static IEnumerable<Category> Favor(this IEnumerable<Category> categories, int? categoryID, string categoryName)
+    public static IEnumerable<Category> Filter(this IEnumerable<Category> categories, int? categoryID, string categoryName)
         => categories.Where(category => (categoryID == null || category.CategoryID == categoryID)
             && (string.IsNullOrEmpty(categoryName) || category.CategoryName.Contains(categoryName, StringComparison.OrdinalIgnoreCase)));
 
