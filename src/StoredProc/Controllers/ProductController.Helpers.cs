@@ -11,19 +11,15 @@ namespace StoredProc.Controllers
         private const string GridProcedure = "sp_GetProductsGridWithFilters";
 
         private readonly ILogger<ProductController> _logger;
-        private readonly StoredProcedures _std;
-        private readonly StoredProcedures _stp;
         private readonly StoredProcedures _stpProvider;
         private readonly DdlProvider ddlProvider;
 
         public ProductController(ILogger<ProductController> logger, StoredProcedures storedProcedures, DdlProvider ddlProvider)
         {
             _logger = logger;
-            _std = _stp = _stpProvider = storedProcedures;
+            _stpProvider = storedProcedures;
             this.ddlProvider = ddlProvider;
         }
-
-        private DdlProvider GetDdlProvider() => ddlProvider;
 
         // The Add or Update form, its drop-down lists filled.
         private async Task<IActionResult> AddForm(CrudOperation operation, ProductViewModel viewModel, string urlReferrer)
@@ -35,10 +31,10 @@ namespace StoredProc.Controllers
         }
 
         private async Task<bool> AddEditListDeleteCall(Product product, CrudOperation operation)
-            => await _std.ExecuteScalarAsync<int>(operation == CrudOperation.Add ? "sp_InsertProduct" : "sp_UpdateProduct", product) > 0;
+            => await _stpProvider.ExecuteScalarAsync<int>(operation == CrudOperation.Add ? "sp_InsertProduct" : "sp_UpdateProduct", product) > 0;
 
         private async Task<Product> GetAsync(int id)
-            => (await _stp.GetAllAsync<Product>("sp_GetProduct", new { productID = id })).FirstOrDefault();
+            => (await _stpProvider.GetAllAsync<Product>("sp_GetProduct", new { productID = id })).FirstOrDefault();
 
         private async Task<int> GetGridTotalRows()
             => (await _stpProvider.GetGridDataAsync(GridProcedure, 0, 0, "")).TotalRows;

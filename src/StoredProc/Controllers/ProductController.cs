@@ -308,8 +308,8 @@ namespace StoredProc.Controllers
             var viewModel = new ProductViewModel()
             {
 
-                SupplierDdl = await GetDdlProvider().FillSupplierDdlAsync(),
-                CategoryDdl = await GetDdlProvider().FillCategoryDdlAsync()
+                SupplierDdl = await ddlProvider.FillSupplierDdlAsync(),
+                CategoryDdl = await ddlProvider.FillCategoryDdlAsync()
             };
             return View(viewModel);
         }
@@ -341,7 +341,7 @@ namespace StoredProc.Controllers
             var parameters = new object[] { id };
             try
             {
-                success = await _std.DeleteAsync("sp_DeleteProduct", parameters);
+                success = await _stpProvider.DeleteAsync("sp_DeleteProduct", parameters);
             }
             catch (Exception ex)
             {
@@ -363,7 +363,7 @@ namespace StoredProc.Controllers
             int numberOfDeletedRows;
             try
             {
-                numberOfDeletedRows = await _std.DeleteAsync("sp_DeleteMultipleProduct", new { ids });
+                numberOfDeletedRows = await _stpProvider.DeleteAsync("sp_DeleteMultipleProduct", new { ids });
             }
             catch (Exception ex)
             {
@@ -596,7 +596,7 @@ namespace StoredProc.Controllers
 
             try
             {
-                var gridData = await _stp.GetAllAsync<Product>("sp_GetProductsGroupedBySupplierIdGrid");
+                var gridData = await _stpProvider.GetAllAsync<Product>("sp_GetProductsGroupedBySupplierIdGrid");
                 totalrecords = 0; gridData.Count();
                 productList = gridData.ToList();
 
@@ -642,7 +642,7 @@ namespace StoredProc.Controllers
 
             try
             {
-                var gridData = await _stp.GetAllAsync<Product>("sp_GetProductsGroupedByCategoryIdGrid");
+                var gridData = await _stpProvider.GetAllAsync<Product>("sp_GetProductsGroupedByCategoryIdGrid");
                 totalrecords = 0; gridData.Count();
                 productList = gridData.ToList();
 
