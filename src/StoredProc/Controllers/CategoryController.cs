@@ -210,9 +210,7 @@ namespace StoredProc.Controllers
 
         private async Task<List<Category>> GetListOfCategories(int? categoryID, string categoryName, string sidx, string sord, int rows, int startRowIndex, string sortExpression)
         {
-            List<Category> viewModelList = (await _procedures.GetAllAsync<Category>("sp_GetCategories")).Filter(categoryID, categoryName).Page(sidx, sord, rows, startRowIndex).OrderByColumn(sortExpression).ToList();
-
-            return viewModelList;
+            return (await _procedures.GetAllAsync<Category>("sp_GetCategories")).Filter(categoryID, categoryName).Page(sidx, sord, rows, startRowIndex).OrderByColumn(sortExpression).ToList();
         }
     }
 }

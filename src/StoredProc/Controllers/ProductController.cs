@@ -56,7 +56,7 @@ namespace StoredProc.Controllers
 
             if (success)
             {
-                TempData["SuccessMsg"] = "Product" + " added to Database.";
+                TempData["SuccessMsg"] = "Product added to Database.";
                 return !string.IsNullOrEmpty(returnUrl) && Url.IsLocalUrl(returnUrl) ? Redirect(returnUrl) : RedirectToAction("Index");
             }
             else
@@ -122,7 +122,7 @@ namespace StoredProc.Controllers
 
             if (success)
             {
-                TempData["SuccessMsg"] = "Product" + " edited.";
+                TempData["SuccessMsg"] = "Product edited.";
                 return Redirect(!string.IsNullOrEmpty(returnUrl) && Url.IsLocalUrl(returnUrl) ? returnUrl : "/Product");
             }
             else
@@ -189,8 +189,7 @@ namespace StoredProc.Controllers
             }
             if (inputSubmit == "Delete")
             {
-                var serializedStr = serializedData.Split('&')[1].Remove(0, 4);
-                return await DeleteMultiple(serializedStr);
+                return await DeleteMultiple(serializedData.Split('&')[1].Remove(0, 4));
             }
             return RedirectToAction(inputSubmit, new { id = serializedData.Split('&')[1].Remove(0, 4) });
         }
@@ -326,7 +325,7 @@ namespace StoredProc.Controllers
                 return View(viewModel);
             }
 
-            TempData["SuccessMsg"] = "Unbound form worked" + ".";
+            TempData["SuccessMsg"] = "Unbound form worked.";
             return RedirectToAction("Unbound", "Product");
         }
 
@@ -587,17 +586,12 @@ namespace StoredProc.Controllers
 
         public async Task<IActionResult> GridDataGroupedBySupplierID(string sidx, string sord, int page, int rows)
         {
-            var sortOrder = string.IsNullOrEmpty(sidx) || string.IsNullOrEmpty(sord) ? "" : sidx + " " + (sord.ToLower().Contains("a") ? "asc" : "desc");
-            var pageSize = rows;
             var pageNumber = page;
             List<Product> productList = null;
-            int totalrecords = 0;
-            int totalPages = 0;
 
             try
             {
                 var gridData = await _stpProvider.GetAllAsync<Product>("sp_GetProductsGroupedBySupplierIdGrid");
-                totalrecords = 0; gridData.Count();
                 productList = gridData.ToList();
 
             }
@@ -633,17 +627,12 @@ namespace StoredProc.Controllers
 
         public async Task<IActionResult> GridDataGroupedByCategoryID(string sidx, string sord, int page, int rows)
         {
-            var sortOrder = string.IsNullOrEmpty(sidx) || string.IsNullOrEmpty(sord) ? "" : sidx + " " + (sord.ToLower().Contains("a") ? "asc" : "desc");
-            var pageSize = rows;
             var pageNumber = page;
             List<Product> productList = null;
-            int totalrecords = 0;
-            int totalPages = 0;
 
             try
             {
                 var gridData = await _stpProvider.GetAllAsync<Product>("sp_GetProductsGroupedByCategoryIdGrid");
-                totalrecords = 0; gridData.Count();
                 productList = gridData.ToList();
 
             }
@@ -679,7 +668,6 @@ namespace StoredProc.Controllers
 
         public async Task<IActionResult> GridDataTotalsGroupedBySupplierID(string sidx, string sord, int page, int rows)
         {
-            var sortOrder = string.IsNullOrEmpty(sidx) || string.IsNullOrEmpty(sord) ? "" : sidx + " " + (sord.ToLower().Contains("a") ? "asc" : "desc");
             var pageSize = rows;
             var pageNumber = page;
             List<Product> productList = null;
@@ -726,7 +714,6 @@ namespace StoredProc.Controllers
 
         public async Task<IActionResult> GridDataTotalsGroupedByCategoryID(string sidx, string sord, int page, int rows)
         {
-            var sortOrder = string.IsNullOrEmpty(sidx) || string.IsNullOrEmpty(sord) ? "" : sidx + " " + (sord.ToLower().Contains("a") ? "asc" : "desc");
             var pageSize = rows;
             var pageNumber = page;
             List<Product> productList = null;
@@ -780,10 +767,8 @@ namespace StoredProc.Controllers
             try
             {
                 
-                var total = await GetGridTotalRowsBySupplierID((int)supplierID);
-                var ddl = (await _stpProvider.GetGridDataAsync("sp_GetProductsGridWithFilters", pageSize, (pageNumber - 1) * pageSize, sortOrder, new { supplierID })).Data;
-                var list = ddl.ToList();
-                var totalRows = total;
+                var totalRows = await GetGridTotalRowsBySupplierID((int)supplierID);
+                var list = (await _stpProvider.GetGridDataAsync("sp_GetProductsGridWithFilters", pageSize, (pageNumber - 1) * pageSize, sortOrder, new { supplierID })).Data;
                 var totalPages = (int)Math.Ceiling((decimal)totalRows / (decimal)pageSize);
                 var result = new
                 {
@@ -812,7 +797,6 @@ namespace StoredProc.Controllers
             catch (Exception ex)
             {
                 TempData["ErrorMsg"] = "Error occured: could not connect to database.";
-                Json(null);
             }
            return Json(null);
           }
@@ -824,7 +808,7 @@ namespace StoredProc.Controllers
             var pageNumber = page;
             try
             {
-                var total = await GetGridTotalRowsByCategoryID((int)categoryID);
+                var totalRows = await GetGridTotalRowsByCategoryID((int)categoryID);
                 //sidx parameter validation against sql injection
                 List<string> item = new List<string> { "productid", "productname", "supplierid", "categoryid",
                      "quantityperunit", "unitprice","unitsinstock","unitsonorder","reorderlevel","discontinued" };
@@ -836,9 +820,7 @@ namespace StoredProc.Controllers
                     TempData["ErrorMessage"] = msg;
                     return Json(null);
                 }
-                var ddl = (await _stpProvider.GetGridDataAsync("sp_GetProductsGridWithFilters", pageSize, (pageNumber - 1) * pageSize, sortOrder, new { categoryID })).Data;
-                var list = ddl.ToList();
-                var totalRows = total;
+                var list = (await _stpProvider.GetGridDataAsync("sp_GetProductsGridWithFilters", pageSize, (pageNumber - 1) * pageSize, sortOrder, new { categoryID })).Data;
                 var totalPages = (int)Math.Ceiling((decimal)totalRows / (decimal)pageSize);
                 var result = new
                 {
@@ -867,7 +849,6 @@ namespace StoredProc.Controllers
             catch (Exception ex)
             {
                 TempData["ErrorMsg"] = "Error occured: could not connect to database.";
-                Json(null);
             }
             return Json(null);
         }
